@@ -65,6 +65,7 @@ namespace Rhino
         commandLine.Stop();
         if (RhinoApp.RunScript(line, true))
           Console.WriteLine($"Result: {Command.LastCommandResult}\n{RhinoDoc.ActiveDoc.Views.ActiveView.ActiveViewport}");
+        RhinoDoc.ActiveDoc.Views.ActiveView.Focus();
         commandLine.Start();
       };
       Application.Run(Window);

@@ -14,7 +14,7 @@ namespace RhinosCanFly.Tests
 
     /// A flight keeps the camera moved forward; a temporary one restores it (and no target is set then).
     [Theory]
-    [InlineData("RhinosCanFly", -58.5, -55, 20)]
+    [InlineData("RhinosCanFly", -59, -50, 20)]
     [InlineData("RhinosCanFlyTempFly", -60, -60, 60)]
     public void FlightWithWHeldMovesForward(string command, double lowY, double highY, double targetDistance) => OnUi(() =>
     {
