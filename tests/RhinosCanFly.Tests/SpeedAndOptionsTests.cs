@@ -35,6 +35,7 @@ namespace RhinosCanFly.Tests
     [Fact]
     public void OptionsOkSavesAndCancelKeeps() => OnUi(() =>
     {
+      Settings.speed = 2e6; // above the dialog's maximum, as the wheel can make it
       answerOptions(42, ViewTargetMode.ObjectCenterThenDistance, true);
       Assert.Equal(Result.Success, Run("RhinosCanFlyOptions"));
       answerOptions(7, ViewTargetMode.Off, false);

@@ -24,7 +24,7 @@ namespace RhinosCanFly
           return control;
         }
         NumericUpDown number(double value) =>
-          new NumericUpDown { DecimalPlaces = 3, Minimum = 0.001m, Maximum = 1000000m, Value = (decimal)Math.Max(value, 0.001) };
+          new NumericUpDown { DecimalPlaces = 3, Minimum = 0.001m, Maximum = 1000000m, Value = (decimal)Math.Min(Math.Max(value, 0.001), 1e6) };
         ComboBox choice(Enum value)
         {
           var box = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 180 };
