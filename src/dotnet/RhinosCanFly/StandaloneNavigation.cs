@@ -6,6 +6,7 @@ using Rhino.Commands;
 using Rhino.Display;
 using Rhino.Geometry;
 using RhinosCanFly.Platform.Win;
+using static RhinosCanFly.FlightStart;
 
 namespace RhinosCanFly
 {
@@ -41,12 +42,12 @@ namespace RhinosCanFly
       RawInputReceiver receiver = null;
       receiver = active = new RawInputReceiver(view.Handle, m =>
       {
-        if (m.Msg == 0x200)
+        if (m.Msg == WM_MOUSEMOVE)
         {
           move(mode, view.ActiveViewport, movement(m));
           view.Redraw();
         }
-        else receiver.stopRequested |= (m.Msg == 0x100 && (Keys)(int)m.WParam == Keys.Escape) || m.Msg == 0x201 || m.Msg == 0x204 || m.Msg == 0x207;
+        else receiver.stopRequested |= (m.Msg == WM_KEYDOWN && (Keys)(int)m.WParam == Keys.Escape) || m.Msg == WM_LBUTTONDOWN || m.Msg == WM_RBUTTONDOWN || m.Msg == WM_MBUTTONDOWN;
       });
       activeMode = mode;
       RhinoApp.WriteLine($"RhinosCanFly{mode} started; run it again, press Escape or click to stop.");
