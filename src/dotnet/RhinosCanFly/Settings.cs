@@ -2,7 +2,7 @@ using Rhino;
 
 namespace RhinosCanFly
 {
-  /// The plug-in's saved settings (PlugIn.Settings), read by the jobs and written by the Options dialog,
+  /// The plug-in's saved settings (PlugIn.Settings), read by the commands and written by the Options dialog,
   /// and the session's enabled flag (not saved).
   public static class Settings
   {
