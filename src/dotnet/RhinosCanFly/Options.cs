@@ -23,8 +23,12 @@ namespace RhinosCanFly
           table.Controls.Add(control);
           return control;
         }
-        NumericUpDown number(double value) =>
-          new NumericUpDown { DecimalPlaces = 3, Minimum = 0.001m, Maximum = 1000000m, Value = (decimal)Math.Min(Math.Max(value, 0.001), 1e6) };
+        NumericUpDown number(double value)
+        {
+          var box = new NumericUpDown { DecimalPlaces = 3, Minimum = 0.001m, Maximum = 1000000m };
+          box.Value = (decimal)Math.Min(Math.Max(value, (double)box.Minimum), (double)box.Maximum);
+          return box;
+        }
         ComboBox choice(Enum value)
         {
           var box = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 180 };
